@@ -3,6 +3,14 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 
 
+#region UserInfo
+
+[Serializable]
+public class UserInfo : ProfileSection
+{
+}
+#endregion
+
 #region Settings
 
 [Serializable]
