@@ -70,7 +70,12 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void StartThenStopTimesARow () {
+	public void AveragesCountOnlyTheRecordingsWithAFrequency () {
+		Assert.StartsWith ("[Start]  average length 1m 00s  average frequency 5m 00s", launchScreen);
+	}
+
+	[Fact]
+	public void StartThenStopTimesARowAndSavesIt () {
 		Tap ("StartButtonTapped");
 		Tap ("StartButtonTapped");
 		Tap ("ReduceMinuteFromStartTime 1");
@@ -87,10 +92,11 @@ public class JobTests : IDisposable
 		Assert.Equal ("Start", button.text);
 		Assert.Equal (UnityEngine.Color.green, button.color);
 		Assert.Equal ("0m 00s", Row (1).lengthText.text);
+		Assert.Equal (new List<DateTime> { Row (2).StartTime, Row (1).StartTime }, SavedStartTimes ());
 	}
 
 	[Fact]
-	public void EditsKeepTheirBoundsAndAMinuteBackReSorts () {
+	public void EditsKeepTheirBoundsAndAMinuteBackReSortsAndScrolls () {
 		Tap ("StartButtonTapped");
 		Tap ("ToggleDetailPanel 1");
 		Assert.False (Row (1).detailPanel.activeSelf);
@@ -109,9 +115,11 @@ public class JobTests : IDisposable
 		Assert.True (Row (1).StartTime <= DateTime.Now);
 
 		CellInfo newest = Row (1);
+		Assert.Equal (1, host.main.scrollBar.value);
 		Tap ("ReduceMinuteFromStartTime 1");
 		Assert.Same (newest, Row (2));
 		Assert.InRange (Row (1).Frequency, 59, 60);
+		Assert.Equal (0, host.main.scrollBar.value);
 	}
 
 	[Fact]

@@ -261,8 +261,8 @@ public class MainScript : MonoBehaviour
 			if ( cellInfo.cellInfo.Frequency > 0 ) {
 				sum += cellInfo.cellInfo.Frequency;
 				sumLength += cellInfo.elapsedTime;
+				number += 1;
 			}
-			number += 1;
 		}
 
 		averageFrequnce.text = CellInfo.FormatTime( sum / number );
@@ -387,6 +387,7 @@ public class MainScript : MonoBehaviour
 	}
 	
 	void SaveValues() {
+		Singleton<AppInstance>.Instance.SaveState();
 	}
 	
 	public void MailButtonTapped() {
@@ -446,6 +447,7 @@ public class MainScript : MonoBehaviour
 	}
 
 	public void ScrollToCellInfo( CellInfo c ) {
+		scrollBar.value = 1 - c.transform.GetSiblingIndex () / Mathf.Max (1, tableContentView.transform.childCount - 1);
 	}
 
 	void UpdateChartInterval () {
