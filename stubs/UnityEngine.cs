@@ -59,6 +59,7 @@ namespace UnityEngine
 	public class GameObject : Object {
 		internal static List<GameObject> scene = new List<GameObject> ();
 		internal List<Component> components = new List<Component> ();
+		internal static bool constructing;
 		bool active = true;
 
 		public Transform transform { get; private set; }
@@ -77,10 +78,14 @@ namespace UnityEngine
 			active = value;
 		}
 
+		// Unity refuses parts of its API while a component is being constructed, and runs Awake as soon as the component is added.
 		public T AddComponent<T> () where T : Component {
+			constructing = true;
 			T component = (T)Activator.CreateInstance (typeof(T), true);
+			constructing = false;
 			component.gameObject = this;
 			components.Add (component);
+			Call (component, "Awake");
 			return component;
 		}
 
@@ -91,10 +96,14 @@ namespace UnityEngine
 		// Calls the method of that name on each script of the object, as Unity does for Start, Update and button taps.
 		public void SendMessage (string methodName) {
 			foreach (Component component in components.ToArray ()) {
-				MethodInfo method = component.GetType ().GetMethod (methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
-				if (method != null) {
-					method.Invoke (component, null);
-				}
+				Call (component, methodName);
+			}
+		}
+
+		static void Call (Component component, string methodName) {
+			MethodInfo method = component.GetType ().GetMethod (methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+			if (method != null) {
+				method.Invoke (component, null);
 			}
 		}
 	}
@@ -223,6 +232,10 @@ namespace UnityEngine
 		public static float Max (float a, float b) {
 			return Math.Max (a, b);
 		}
+
+		public static int Max (int a, int b) {
+			return Math.Max (a, b);
+		}
 	}
 
 	public static class Debug {
@@ -245,7 +258,14 @@ namespace UnityEngine
 			{ "ru", SystemLanguage.Russian }, { "es", SystemLanguage.Spanish }, { "sv", SystemLanguage.Swedish }
 		};
 
-		public static string dataPath { get { return Environment.CurrentDirectory; } }
+		public static string dataPath {
+			get {
+				if (GameObject.constructing) {
+					throw new InvalidOperationException ("dataPath can't be read in a component's constructor; read it in Awake or Start");
+				}
+				return Environment.CurrentDirectory;
+			}
+		}
 
 		// The language of the current UI culture or of the nearest culture it descends from.
 		public static SystemLanguage systemLanguage {

@@ -120,6 +120,11 @@ public class JobTests : IDisposable
 		Assert.Same (newest, Row (2));
 		Assert.InRange (Row (1).Frequency, 59, 60);
 		Assert.Equal (0, host.main.scrollBar.value);
+
+		Tap ("StartButtonTapped");
+		Tap ("StartButtonTapped");
+		Tap ("ReduceMinuteFromStartTime 1");
+		Assert.Equal (0.5f, host.main.scrollBar.value);
 	}
 
 	[Fact]
@@ -151,6 +156,12 @@ public class JobTests : IDisposable
 		Assert.False (host.main.confirmDeletePanel.activeSelf);
 		Assert.Equal (0, host.main.tableContentView.transform.childCount);
 		Assert.Empty (Singleton<AppInstance>.Instance.Profile.recordings);
+
+		Tap ("StartButtonTapped");
+		Tap ("DeleteButtonTapped");
+		Tap ("YesButtonTapped");
+		Assert.Equal ("Start", Host.Label (host.main.startButton).text);
+		Assert.Equal (0, host.main.tableContentView.transform.childCount);
 	}
 
 	[Fact]

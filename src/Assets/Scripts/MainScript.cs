@@ -265,8 +265,8 @@ public class MainScript : MonoBehaviour
 			}
 		}
 
-		averageFrequnce.text = CellInfo.FormatTime( sum / number );
-		averageLength.text = CellInfo.FormatTime ( sumLength / number );
+		averageFrequnce.text = CellInfo.FormatTime( sum / Mathf.Max (1, number) );
+		averageLength.text = CellInfo.FormatTime ( sumLength / Mathf.Max (1, number) );
 	}
 
 	public void StartButtonTapped() {
@@ -413,6 +413,9 @@ public class MainScript : MonoBehaviour
 	
 	public void YesButtonTapped() {
 		confirmDeletePanel.SetActive(false);
+		if (isTimerActive) {
+			StartButtonTapped ();
+		}
 
 		while ( Singleton<AppInstance>.Instance.Profile.recordings.Count > 0 ) {
 			DeleteCellInfo ( Singleton<AppInstance>.Instance.Profile.recordings[0].cellInfo , false );
@@ -447,7 +450,7 @@ public class MainScript : MonoBehaviour
 	}
 
 	public void ScrollToCellInfo( CellInfo c ) {
-		scrollBar.value = 1 - c.transform.GetSiblingIndex () / Mathf.Max (1, tableContentView.transform.childCount - 1);
+		scrollBar.value = 1 - (float)c.transform.GetSiblingIndex () / Mathf.Max (1, tableContentView.transform.childCount - 1);
 	}
 
 	void UpdateChartInterval () {

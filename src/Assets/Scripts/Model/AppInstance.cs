@@ -4,7 +4,7 @@ public class AppInstance : Singleton<AppInstance>
 {
 	public Profile Profile { get; private set; }
 
-	protected AppInstance () {
+	void Awake () {
 		LoadState ();
 	}
 	
