@@ -257,10 +257,10 @@ public class MainScript : MonoBehaviour
 			if (i >= Singleton<AppInstance>.Instance.Profile.recordings.Count) {
 				break;
 			}
-			CellData cellInfo = Singleton<AppInstance>.Instance.Profile.recordings[Singleton<AppInstance>.Instance.Profile.recordings.Count-i-1];
-			if ( cellInfo.cellInfo.Frequency > 0 ) {
-				sum += cellInfo.cellInfo.Frequency;
-				sumLength += cellInfo.elapsedTime;
+			CellData cellData = Singleton<AppInstance>.Instance.Profile.recordings[Singleton<AppInstance>.Instance.Profile.recordings.Count-i-1];
+			if ( cellData.cellInfo.Frequency > 0 ) {
+				sum += cellData.cellInfo.Frequency;
+				sumLength += cellData.elapsedTime;
 				number += 1;
 			}
 		}
