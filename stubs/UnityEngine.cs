@@ -157,9 +157,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class RectTransform : Transform {
-	}
-
 	public struct Vector2 {
 		public float x;
 		public float y;

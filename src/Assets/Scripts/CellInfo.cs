@@ -32,7 +32,6 @@ public class CellInfo : MonoBehaviour
 	{
 		int seconds = (int)(time%60);
 		int minutes = (int)(time/60);
-		int hundredths = (int)((time - seconds - minutes * 60) * 100);
 
 		string s = string.Empty;
 		if (seconds < 10) {
@@ -99,7 +98,6 @@ public class CellInfo : MonoBehaviour
 	public string GetLengthAsStringSimple(){
 		int seconds = (int)(data.elapsedTime%60);
 		int minutes = (int)(data.elapsedTime/60);
-		int hundredths = (int)((data.elapsedTime - seconds - minutes * 60) * 100);
 
 		string s = string.Empty;
 		if (seconds < 10) {
@@ -134,7 +132,6 @@ public class CellInfo : MonoBehaviour
 		int seconds = (int)(frequency%60);
 		int minutes = (int)(frequency/60);
 
-		string testString = minutes + ":" + seconds;
 		if ( minutes == 0 && seconds == 0 ) {
 			return "-";
 		}

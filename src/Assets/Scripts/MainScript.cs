@@ -107,11 +107,11 @@ public class MainScript : MonoBehaviour
 		chart3mMarking.textureScale = 5.4f;
 		chart3mMarking.Draw ();
 
-		float centerOfLowerArea3m = Camera.main.ScreenToWorldPoint(new Vector3(0, (float)(chartLowerBoundsScreen +
+		float centerOfLowerArea3m = Camera.main.ScreenToWorldPoint(new Vector3(0, (chartLowerBoundsScreen +
 		                                                                       chartHeightIn3Minutes + Mathf.Abs( chartHeightIn5Minutes - chartHeightIn3Minutes )/2 ), 0)).y;
-		float centerOfLowerArea5m = Camera.main.ScreenToWorldPoint(new Vector3(0, (float)(chartLowerBoundsScreen +
+		float centerOfLowerArea5m = Camera.main.ScreenToWorldPoint(new Vector3(0, (chartLowerBoundsScreen +
 		                                                                       chartHeightIn5Minutes ), 0)).y;
-		float centerOfLowerArea3mAnd5m = Camera.main.ScreenToWorldPoint(new Vector3(0, (float)(chartLowerBoundsScreen +
+		float centerOfLowerArea3mAnd5m = Camera.main.ScreenToWorldPoint(new Vector3(0, (chartLowerBoundsScreen +
 		                                                                       chartHeightIn3Minutes), 0)).y;
 
         hostpitalImage.transform.position = new Vector3(hostpitalImage.transform.position.x,
@@ -297,8 +297,6 @@ public class MainScript : MonoBehaviour
 			isTimerActive = true;
 			scrollBar.value = 1;
 			
-			RectTransform transform = tabelCellPrefab.GetComponent<RectTransform> ();
-
 			// create new CellData and assign it to our data
 			CellData newCellData = new CellData ();
 
