@@ -61,8 +61,8 @@ public class MainScript : MonoBehaviour
     public GameObject confirmDeletePanel;
 
     Color chartValueLineColor = new Color(255 /255f, 127/255f, 0.26953125f, 1);
-    Color chartAxisColor = new Color(1f, 1f, 1f, 1);
-    Color chartIndicatorAxisColor = new Color(1f, 1f, 1f, 1);
+    Color chartAxisColor = Color.white;
+    Color chartIndicatorAxisColor = Color.white;
     Color chartLineColor = Color.white;
 
     public Material dottedLineMaterial;
